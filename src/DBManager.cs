@@ -716,7 +716,7 @@ public class DBManager : MonoBehaviour {
 
 	/// <summary>
 	/// The stored form is each Ability name followed by ';'. For example, two abilities give
-	/// "A;B;", and Split returns "A", "B" and "". Only entries that do not map to Ability.NONE are
+	/// "A;B;", and Split returns "A", "B" and "". Only entries that do not map to Ability.None are
 	/// kept. A stage with no row gives an empty string.
 	/// </summary>
 	public ArrayList getAbilityList(int stageId) {
@@ -736,7 +736,7 @@ public class DBManager : MonoBehaviour {
 		ArrayList list = new ArrayList();
 		foreach (string abilityStr2 in abilityArr) {
 			Ability ability = AbilityManager.instance.getAbilityByString(abilityStr2);
-			if (ability == Ability.NONE)
+			if (ability == Ability.None)
 				continue;
 			list.Add(ability);
 		}

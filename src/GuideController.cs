@@ -128,7 +128,7 @@ public class GuideController : MonoBehaviour
     {
         goGuidePanel[idx].SetActive(true);
     }
-    private void hideGuidePanel(int idx)
+    public void hideGuidePanel(int idx)
     {
         currentGuideStep++;
         goGuidePanel[idx].SetActive(false);

@@ -96,7 +96,7 @@ public class ScoreManager : MonoBehaviour {
     }
 
     public void spendScore(float s) {
-        score += s;
+        score -= s;
         notifyScoreChanged();
     }
 

@@ -56,6 +56,7 @@ public class SpawnController : MonoBehaviour
     bool isTimestop;
     float timestopElapsedTime;
     float arousalPostionSpawnElapsedTime;
+    float sporeSpawnElapsedTime;
 
     private void Awake()
     {
@@ -121,6 +122,34 @@ public class SpawnController : MonoBehaviour
                 spawnArousalPostion();
             }
         }
+
+        if (AbilityManager.instance.getController(stageId).hasAbility(Ability.Spore))
+        {
+            sporeSpawnElapsedTime += Time.deltaTime;
+
+            if (sporeSpawnElapsedTime > 60f)
+            {
+                sporeSpawnElapsedTime = 0f;
+
+                spawnMushroom();
+            }
+        }
+    }
+
+    /// <summary>
+    /// A mushroom grows at a random point of the stage, where the spore effect shows.
+    /// </summary>
+    void spawnMushroom()
+    {
+        Bounds bounds = colStage.bounds;
+        Vector3 pos = new Vector3(Random.Range(bounds.min.x, bounds.max.x), Random.Range(bounds.min.y, bounds.max.y), 0f);
+        Destroy(Instantiate(AbilityManager.instance.pfSpore, pos, Quaternion.identity, transform), 1f);
+
+        MushroomController mushroom = Instantiate(AbilityManager.instance.pfMushroom, pos, Quaternion.identity, transform).GetComponent<MushroomController>();
+        mushroom.stageId = stageId;
+        mushroom.tfStage = transform;
+        mushroom.spawnController = this;
+        AbilityManager.instance.mushroomCount++;
     }
 
     public void resetStage()

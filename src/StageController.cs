@@ -69,6 +69,12 @@ public class StageController : MonoBehaviour, ScoreObserever, LanguageObserever
     Slider sliderEat;
     [SerializeField]
     AudioSource sePlayer;
+    [SerializeField]
+    GameObject goTooltip;
+    [SerializeField]
+    Text txtTooltipTitle;
+    [SerializeField]
+    Text txtTooltipExp;
 
     void Awake()
     {
@@ -380,6 +386,17 @@ public class StageController : MonoBehaviour, ScoreObserever, LanguageObserever
 
         sePlayer.clip = SoundManager.instance.getSoundEffect(idx);
         sePlayer.Play();
+    }
+
+    /// <summary>
+    /// Shows an ability's title and explanation by its icon. A tap on the panel closes it.
+    /// </summary>
+    public void showTooltip(Ability ability, RectTransform rt)
+    {
+        txtTooltipTitle.text = AbilityManager.instance.getTitle(ability);
+        txtTooltipExp.text = AbilityManager.instance.getExplanation(ability);
+        goTooltip.transform.position = rt.position;
+        goTooltip.SetActive(true);
     }
 
     public void playUnlockSound()

@@ -1,0 +1,4 @@
+public interface AdsObserver {
+    void onRewardCooldownStateChanged(AdsCategory category, bool isCoolDown);
+    void onRewardRunningStateChanged(AdsCategory category, bool isRunning);
+}

@@ -1,0 +1,5 @@
+public interface ScoreObserever {
+    void onScoreChanged(float score);
+    void onSpsChanged(int stage, float sps);
+    void onMagnificationChanged();
+}

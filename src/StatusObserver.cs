@@ -1,0 +1,3 @@
+public interface StatusObserver {
+    void onStatusChanged(int stageId, Status status);
+}
