@@ -151,11 +151,17 @@ public class DBManager : MonoBehaviour {
 			// runs 0->1 and then 1->2 in the same pass. Each step must raise dbVer, or the loop
 			// never ends.
 			while (dbVer < DB_VER) {
-				// Version 0 files have a STAGE table without boss_level. The added column is NULL
-				// for rows that already exist.
+				// Version 0 files have a STAGE table without boss_level. Rows that already exist
+				// get 0, so that getBossLevel reads a number.
 				if (dbVer == 0) {
 					dbCmd = dbConn.CreateCommand();
 					sqlQuery = "ALTER TABLE STAGE ADD boss_level INTEGER;";
+					dbCmd.CommandText = sqlQuery;
+					dbCmd.ExecuteNonQuery();
+					dbCmd.Dispose();
+
+					dbCmd = dbConn.CreateCommand();
+					sqlQuery = "UPDATE STAGE SET boss_level=0;";
 					dbCmd.CommandText = sqlQuery;
 					dbCmd.ExecuteNonQuery();
 					dbCmd.Dispose();

@@ -24,6 +24,8 @@ public class PlayerController : MonoBehaviour, StatusObserver
     private Vector3 lockOnPosition;
     private float lockOnRemainTime;
     private Status status = Status.None;
+    private BossController touchingBoss;
+    private float bossHitElapsedTime;
 
     /// <summary>
     /// The original takes its stage's levels and evolution from the database, a doppelganger those
@@ -142,11 +144,21 @@ public class PlayerController : MonoBehaviour, StatusObserver
     }
 
     /// <summary>
-    /// Steers towards the lock-on point for a while after a tap, else towards the nearest enemy
+    /// Hits a boss once a second for as long as it touches it. Steers towards the lock-on point for a while after a tap, else towards the nearest enemy
     /// or boss. A push from addForce fades as the steering takes over again.
     /// </summary>
     void Update()
     {
+        if (touchingBoss != null)
+        {
+            bossHitElapsedTime += Time.deltaTime;
+            if (bossHitElapsedTime >= 1f)
+            {
+                bossHitElapsedTime = 0f;
+                hitBoss(touchingBoss);
+            }
+        }
+
         Vector3 target;
         if (lockOnRemainTime > 0f)
         {
@@ -232,12 +244,26 @@ public class PlayerController : MonoBehaviour, StatusObserver
                 return;
             }
 
-            float damage = boss.onHit(germData.attack);
-            stageController.addFloatingText(boss.transform.position, string.Format("-{0,1:N1}", damage));
-            stageController.playSound(2);
-            // Bounces off, so that it comes back for another hit.
-            addForce((transform.position - boss.transform.position).normalized * Const.WALL_BOUNCE_FORCE);
+            touchingBoss = boss;
+            bossHitElapsedTime = 0f;
+            hitBoss(boss);
         }
+    }
+
+    private void OnTriggerExit2D(Collider2D collision)
+    {
+        if (collision.tag == "Boss" && collision.GetComponent<BossController>() == touchingBoss)
+        {
+            touchingBoss = null;
+        }
+    }
+
+    private void hitBoss(BossController boss)
+    {
+        StageController stageController = StageManager.instance.getController(stageId);
+        float damage = boss.onHit(germData.attack);
+        stageController.addFloatingText(boss.transform.position, string.Format("-{0,1:N1}", damage));
+        stageController.playSound(2);
     }
 
     /// <summary>

@@ -356,10 +356,11 @@ namespace UnityEngine
                 if (c.gameObject.activeInHierarchy) send(c, message, args);
         }
 
-        /// <summary>A coroutine steps to its next yield; false when it has finished.</summary>
+        /// <summary>A coroutine steps to its next yield; false when it has finished or failed, which is logged.</summary>
         internal static bool advance(Coroutine co)
         {
-            if (!co.routine.MoveNext()) return false;
+            try { if (!co.routine.MoveNext()) return false; }
+            catch (Exception e) { Debug.LogError(e); return false; }
             WaitForSeconds w = co.routine.Current as WaitForSeconds;
             co.resumeAt = Time.time + (w == null ? 0f : w.seconds);
             co.frame = frame;
