@@ -120,12 +120,13 @@ public class JobTests
         for (int evo = 1; evo <= 4; evo++)
         {
             play.Stage(1).eatCount = eat[evo - 1];
+            bool dominant = AbilityManager.instance.getController(1).hasAbility(Ability.Dominant);
             play.Click("stage1.upgrade");
             before = Play.Score;
             play.Click("upgrade.evolution");
             Assert.Equal(evo, player.germData.evolution);
             Assert.Equal(before - cost[evo - 1], Play.Score);
-            Assert.Equal(0, play.Stage(1).eatCount);
+            Assert.Equal(dominant ? (int)(eat[evo - 1] * 0.3f) : 0, play.Stage(1).eatCount);
             Assert.Equal(evo, AbilityManager.instance.getController(1).getAbilityList().Count);
         }
         Ability[] held = AbilityManager.instance.getController(1).getAbilityList().Cast<Ability>().ToArray();
