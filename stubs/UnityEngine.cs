@@ -168,16 +168,17 @@ namespace UnityEngine
     {
         static readonly Stopwatch clock = Stopwatch.StartNew();
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
+        internal static float time;
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
     }
 
     public static class Random
     {
         static readonly System.Random rng = new System.Random();
-        public static float value { get { return (float)rng.NextDouble(); } }
+        /// <summary>From 0 to 1, both included.</summary>
+        public static float value { get { return rng.Next(int.MaxValue) / (float)(int.MaxValue - 1); } }
         public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
-        public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
+        public static float Range(float min, float max) { return min + value * (max - min); }
     }
 
     public static class Mathf
@@ -189,7 +190,7 @@ namespace UnityEngine
     }
 
     public enum KeyCode { Escape }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began }
     public struct Touch { public TouchPhase phase; public Vector2 position; }
 
     /// <summary>The host sets the pointer and keys before a frame; the edges last one frame.</summary>
@@ -200,7 +201,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return EngineHost.keysDown.Contains(key); }
         public static bool GetMouseButton(int button) { return button == 0 && EngineHost.mouseHeld; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && EngineHost.mouseUp; }
-        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index", "no touches off Android"); }
+        public static Touch GetTouch(int index) { return new Touch(); }
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; }
