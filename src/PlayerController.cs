@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
@@ -179,15 +180,13 @@ public class PlayerController : MonoBehaviour, StatusObserver
     {
         EnemyController nearest = null;
         float nearestDist = float.MaxValue;
-        foreach (EnemyController enemy in spawnController.getEnemyList())
+        foreach (ArrayList list in new[] { spawnController.getEnemyList(), spawnController.getBossList() })
         {
-            float dist = (enemy.transform.position - transform.position).sqrMagnitude;
-            if (dist < nearestDist) { nearest = enemy; nearestDist = dist; }
-        }
-        foreach (EnemyController boss in spawnController.getBossList())
-        {
-            float dist = (boss.transform.position - transform.position).sqrMagnitude;
-            if (dist < nearestDist) { nearest = boss; nearestDist = dist; }
+            foreach (EnemyController enemy in list)
+            {
+                float dist = (enemy.transform.position - transform.position).sqrMagnitude;
+                if (dist < nearestDist) { nearest = enemy; nearestDist = dist; }
+            }
         }
         return nearest;
     }

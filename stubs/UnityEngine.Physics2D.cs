@@ -176,10 +176,11 @@ namespace UnityEngine
                 rb.transform.position += (Vector3)(rb.velocity * dt);
             }
             List<Collider2D> all = colliders();
+            List<bool> moving = all.Select(c => c.attachedRigidbody != null).ToList();
             HashSet<KeyValuePair<Collider2D, Collider2D>> now = new HashSet<KeyValuePair<Collider2D, Collider2D>>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
-                    if ((all[i].attachedRigidbody != null || all[j].attachedRigidbody != null) && overlaps(all[i], all[j]))
+                    if ((moving[i] || moving[j]) && overlaps(all[i], all[j]))
                         now.Add(new KeyValuePair<Collider2D, Collider2D>(all[i], all[j]));
             foreach (KeyValuePair<Collider2D, Collider2D> p in now.Where(p => !contacts.Contains(p)).ToList())
                 tell(p.Key, p.Value, p.Key.isTrigger || p.Value.isTrigger ? "OnTriggerEnter2D" : "OnCollisionEnter2D");
