@@ -28,13 +28,16 @@ public static class Program
         Queue<Action> pointer = new Queue<Action>();
         Stopwatch clock = Stopwatch.StartNew();
         double holdUntil = 0, next = 0;
+        bool settled = false;
         string command;
         while (!EngineHost.quitting)
         {
             EngineHost.Step(FRAME);
             if (pointer.Count > 0) pointer.Dequeue()();
-            else if (GameScene.Loaded() && clock.Elapsed.TotalSeconds >= holdUntil && lines.TryTake(out command))
+            else if (settled && clock.Elapsed.TotalSeconds >= holdUntil && lines.TryTake(out command))
                 holdUntil = clock.Elapsed.TotalSeconds + Apply(command.Trim().Split(' '), pointer);
+            // The first action waits a frame past loading: the one in which the loaded stages spawn their germs.
+            settled = GameScene.Loaded();
             next += FRAME;
             int sleep = (int)((next - clock.Elapsed.TotalSeconds) * 1000);
             if (sleep > 0) Thread.Sleep(sleep);

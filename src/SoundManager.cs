@@ -60,8 +60,14 @@ public class SoundManager : MonoBehaviour {
         return soundEffects[idx];
     }
 
+    /// <summary>
+    /// Each stage calls this for its own boss phase; the boss clip plays while any stage has a boss.
+    /// </summary>
     public void setBossPhase(bool set) {
         isBossPhase = set;
+        foreach (SpawnController spawnController in FindObjectsOfType<SpawnController>()) {
+            isBossPhase |= spawnController.getBossList().Count > 0;
+        }
         playBgm();
     }
 

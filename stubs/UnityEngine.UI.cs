@@ -28,7 +28,15 @@ namespace UnityEngine.UI
         {
             readonly List<Action> listeners = new List<Action>();
             public void AddListener(Action call) { listeners.Add(call); }
-            public void Invoke() { foreach (Action a in listeners.ToArray()) a(); }
+            /// <summary>A listener that throws is logged, and the rest still run, as in Unity.</summary>
+            public void Invoke()
+            {
+                foreach (Action a in listeners.ToArray())
+                {
+                    try { a(); }
+                    catch (Exception e) { Debug.LogError(e); }
+                }
+            }
         }
     }
 

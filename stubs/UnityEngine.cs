@@ -39,6 +39,7 @@ namespace UnityEngine
             go.transform.rotation = rotation;
             return go;
         }
+        public static T[] FindObjectsOfType<T>() where T : Component { return Engine.live.OfType<T>().Where(c => c.gameObject.activeInHierarchy).ToArray(); }
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { if (alive(obj)) Engine.destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
     }

@@ -240,6 +240,7 @@ public class JobTests
     {
         Play play = new Play();
         play.Click("transcendence");
+        Assert.True(play.Shows("transcendence.info: Every stage is locked again"));
         Assert.False(GameScene.Click("transcendence.confirm"));
         play.Click("transcendence.close");
 
@@ -301,11 +302,17 @@ public class JobTests
         bgm = SoundManager.instance.GetComponent<AudioSource>();
         Assert.True(bgm.isPlaying);
 
+        ScoreManager.instance.addAdsScore(200f);
         play.Click("stage1.unlock");
+        play.View(2);
+        play.Click("stage2.unlock");
         GameScene.Set(play.Spawn(1), "bossSpawnTime", 1f);
-        play.Until(() => play.Spawn(1).getBossList().Count > 0, 5f);
+        GameScene.Set(play.Spawn(2), "bossSpawnTime", 1f);
+        play.Until(() => play.Spawn(1).getBossList().Count > 0 && play.Spawn(2).getBossList().Count > 0, 5f);
         Assert.Equal("bgmBoss", bgm.clip.name);
         ((BossController)play.Spawn(1).getBossList()[0]).onHit(1000f);
+        Assert.Equal("bgmBoss", bgm.clip.name);
+        ((BossController)play.Spawn(2).getBossList()[0]).onHit(1000f);
         Assert.Equal("bgm", bgm.clip.name);
     }
 
