@@ -134,7 +134,7 @@ namespace UnityEngine
 
         static List<Collider2D> colliders()
         {
-            return Engine.live.OfType<Collider2D>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToList();
+            return Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled).ToList();
         }
 
         /// <summary>With a zero direction: every collider under the point.</summary>
@@ -170,7 +170,7 @@ namespace UnityEngine
         /// <summary>Moves the rigidbodies, then tells both sides of each contact that began or ended.</summary>
         internal static void step(float dt)
         {
-            foreach (Rigidbody2D rb in Engine.live.OfType<Rigidbody2D>().Where(r => r.gameObject.activeInHierarchy).ToList())
+            foreach (Rigidbody2D rb in Object.FindObjectsOfType<Rigidbody2D>())
             {
                 rb.velocity = rb.velocity * (1f / (1f + rb.drag * dt));
                 rb.transform.position += (Vector3)(rb.velocity * dt);

@@ -155,7 +155,7 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public float aspect { get { return Screen.width / (float)Screen.height; } }
-        public static Camera main { get { return Engine.live.OfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera" && c.gameObject.activeInHierarchy); } }
+        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera"); } }
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
