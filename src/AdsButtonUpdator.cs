@@ -47,7 +47,7 @@ public class AdsButtonUpdator : MonoBehaviour, AdsObserver
 		}
 
 		// The slider is refreshed only while the button is disabled, which is during cooldown.
-		if (btn.interactable == false)
+		if (btn.interactable == false && sliderCooldown != null)
 		{
 			sliderCooldown.value = AdsManager.instance.getAdsCooldown(this.targetCategory);
 		}
@@ -59,7 +59,10 @@ public class AdsButtonUpdator : MonoBehaviour, AdsObserver
 		if (targetCategory==category)
 		{
 			btn.interactable = !isCoolDown;
-			sliderCooldown.gameObject.SetActive(isCoolDown);
+			if (sliderCooldown != null)
+			{
+				sliderCooldown.gameObject.SetActive(isCoolDown);
+			}
 
 			// Cooldown On
 			if (isCoolDown && sliderCooldown != null)

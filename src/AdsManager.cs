@@ -102,7 +102,7 @@ public class AdsManager : MonoBehaviour {
 
 
 	void Initialize() {
-		Advertisement.Initialize (ANDROID_GAME_ID);
+		Advertisement.Initialize (Application.platform == RuntimePlatform.IPhonePlayer ? IOS_GAME_ID : ANDROID_GAME_ID);
 	}
 
 	public void resetRewardScore() {

@@ -3,6 +3,7 @@ using System;
 using System.Data;
 using Mono.Data.Sqlite;
 using System.Collections;
+using System.Globalization;
 
 
 /// <summary>
@@ -783,35 +784,35 @@ public class DBManager : MonoBehaviour {
 	}
 	private void setAdsScoreRemainTime(float time) {
 		IDbCommand dbCmd = dbConn.CreateCommand();
-		string sqlQuery = "UPDATE USER SET ad_score_remain_time="+time+";";
+		string sqlQuery = "UPDATE USER SET ad_score_remain_time="+time.ToString(CultureInfo.InvariantCulture)+";";
 		dbCmd.CommandText = sqlQuery;
 		dbCmd.ExecuteNonQuery();
 		dbCmd.Dispose();
 	}
 	private void setAdsSpeedRemainTime(float time) {
 		IDbCommand dbCmd = dbConn.CreateCommand();
-		string sqlQuery = "UPDATE USER SET ad_speed_remain_time="+time+";";
+		string sqlQuery = "UPDATE USER SET ad_speed_remain_time="+time.ToString(CultureInfo.InvariantCulture)+";";
 		dbCmd.CommandText = sqlQuery;
 		dbCmd.ExecuteNonQuery();
 		dbCmd.Dispose();
 	}
 	private void setScore(float score) {
 		IDbCommand dbCmd = dbConn.CreateCommand();
-		string sqlQuery = "UPDATE USER SET score="+score+";";
+		string sqlQuery = "UPDATE USER SET score="+score.ToString(CultureInfo.InvariantCulture)+";";
 		dbCmd.CommandText = sqlQuery;
 		dbCmd.ExecuteNonQuery();
 		dbCmd.Dispose();
 	}
 	private void setSps(float sps) {
 		IDbCommand dbCmd = dbConn.CreateCommand();
-		string sqlQuery = "UPDATE USER SET sps="+sps+";";
+		string sqlQuery = "UPDATE USER SET sps="+sps.ToString(CultureInfo.InvariantCulture)+";";
 		dbCmd.CommandText = sqlQuery;
 		dbCmd.ExecuteNonQuery();
 		dbCmd.Dispose();
 	}
 	private void setMag(float mag) {
 		IDbCommand dbCmd = dbConn.CreateCommand();
-		string sqlQuery = "UPDATE USER SET mag="+mag+";";
+		string sqlQuery = "UPDATE USER SET mag="+mag.ToString(CultureInfo.InvariantCulture)+";";
 		dbCmd.CommandText = sqlQuery;
 		dbCmd.ExecuteNonQuery();
 		dbCmd.Dispose();
@@ -882,10 +883,10 @@ public class DBManager : MonoBehaviour {
 
 		dbCmd = dbConn.CreateCommand();
 		if (isAlreadySavedInDB) {	// update
-			sqlQuery = "UPDATE STAGE SET sps="+sps+" where id="+stageId+";";
+			sqlQuery = "UPDATE STAGE SET sps="+sps.ToString(CultureInfo.InvariantCulture)+" where id="+stageId+";";
 		} else {	// insert new data
 			sqlQuery = "INSERT INTO STAGE (id, sps, size_level, speed_level, attack_level, score_level, eat, germ_evolution, boss_level) VALUES (" +
-						stageId + ", " + sps + ", 0, 0, 0, 0, 0, 0, 0);";
+						stageId + ", " + sps.ToString(CultureInfo.InvariantCulture) + ", 0, 0, 0, 0, 0, 0, 0);";
 		}
 		dbCmd.CommandText = sqlQuery;
 		dbCmd.ExecuteNonQuery();
@@ -1037,6 +1038,7 @@ public class DBManager : MonoBehaviour {
 	private void deleteAllStageInfo() {
 		IDbCommand dbCmd = dbConn.CreateCommand();
 		string sqlQuery = "DELETE FROM STAGE;";
+		dbCmd.Dispose();
 		dbCmd = dbConn.CreateCommand();
 		dbCmd.CommandText = sqlQuery;
 		dbCmd.ExecuteNonQuery();

@@ -53,8 +53,8 @@ public class InputController : MonoBehaviour
         var id = -1;
         if(Application.platform == RuntimePlatform.Android)
         {
-            // On Android the touch index is the pointer id. Elsewhere -1 stands for the mouse.
-            id = i;
+            // On Android the pointer id is the touch's finger id. Elsewhere -1 stands for the mouse.
+            id = Input.GetTouch(i).fingerId;
         }
         return EventSystem.current.IsPointerOverGameObject(id);
     }

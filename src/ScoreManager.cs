@@ -131,7 +131,7 @@ public class ScoreManager : MonoBehaviour {
             magnification *= 2;
         }
         if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Angel || StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Arousal) { // Angel, Arousal
-            magnification *= UnityEngine.Random.Range(2, 3);
+            magnification *= UnityEngine.Random.Range(2f, 3f);
         }
         else if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.WinterMushroom) { // WinterMushroom
             magnification *= 2;

@@ -152,9 +152,15 @@ public class SpawnController : MonoBehaviour
         AbilityManager.instance.mushroomCount++;
     }
 
+    /// <summary>
+    /// The enemy timer starts again from zero, so that no enemy spawns before the player on the next
+    /// unlock, and split and drop coroutines still running stop.
+    /// </summary>
     public void resetStage()
     {
         isSpawning = false;
+        enemySpawnElapsedTime = 0;
+        StopAllCoroutines();
         removeAllEnemies();
         removeAllPlayers();
         removeAllBosses();

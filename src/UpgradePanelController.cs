@@ -149,15 +149,13 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
         txtAttackScore.text = attackUpgradeScore != -1 ? string.Format("{0,1:N0}", attackUpgradeScore) : "-";
         txtScoreScore.text = scoreUpgradeScore != -1 ? string.Format("{0,1:N0}", scoreUpgradeScore) : "-";
 
-        btnEvolutione.interactable = evolutionScore != -1 && currentScore >= evolutionScore && eatCount >= needEatCount;
         txtEvolutionScore.text = evolutionScore != -1 ? string.Format("{0,1:N0}", evolutionScore) : "-";
         txtEvolutionText.text = evolutionScore != -1 ? LanguageManager.instance.getText("ID_EVOLUTION") : LanguageManager.instance.getText("ID_MAXIMUM");
 
         if (needEatCount != -1) {
             if (AbilityManager.instance.getController(stageController.stageId).hasAbility(Ability.Dominant)) {
                 // Dominant drops 30% of the requirement, rounded toward zero, e.g. 15 becomes 15 -
-                // 4 = 11. This happens after the button state on the line above was set, so until
-                // the next score change the button still checks the full count.
+                // 4 = 11. The button state below checks the reduced count.
                 needEatCount -= (int)(needEatCount * 0.3f);
             }
             sliderEat.maxValue = needEatCount;
@@ -169,6 +167,7 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
             sliderEat.gameObject.SetActive(false);
             goEatInfo.SetActive(false);
         }
+        btnEvolutione.interactable = evolutionScore != -1 && currentScore >= evolutionScore && eatCount >= needEatCount;
             
         gameObject.SetActive(true);
     }

@@ -111,6 +111,8 @@ namespace UnityEngine
             if (Engine.advance(co)) Engine.coroutines.Add(co);
             return co;
         }
+
+        public void StopAllCoroutines() { Engine.coroutines.RemoveAll(co => co.owner == this); }
     }
 
     public class Coroutine
@@ -192,7 +194,7 @@ namespace UnityEngine
 
     public enum KeyCode { Escape }
     public enum TouchPhase { Began }
-    public struct Touch { public TouchPhase phase; public Vector2 position; }
+    public struct Touch { public TouchPhase phase; public Vector2 position; public int fingerId; }
 
     /// <summary>The host sets the pointer and keys before a frame; the edges last one frame.</summary>
     public static class Input
@@ -214,7 +216,7 @@ namespace UnityEngine
         public static int sleepTimeout;
     }
 
-    public enum RuntimePlatform { LinuxPlayer, Android }
+    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 
     public static class Application
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Toast.Gamebase;
@@ -15,9 +16,12 @@ public class JobTests
         Assert.Equal(0f, Play.Score);
         Assert.Equal(1L, play.Sql("select count(*) from USER"));
         play.Click("stage1.unlock");
-        ScoreManager.instance.addAdsScore(123f);
-        EngineHost.Pause(true);
-        Assert.Equal(123.0, Convert.ToDouble(play.Sql("select score from USER")));
+        ScoreManager.instance.addAdsScore(123.5f);
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { EngineHost.Pause(true); }
+        finally { CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(123.5, Convert.ToDouble(play.Sql("select score from USER")));
         Assert.Equal(1L, play.Sql("select last_unlocked_stage from USER"));
         EngineHost.Pause(false);
 
@@ -26,7 +30,7 @@ public class JobTests
         play = play.Restart();
         Assert.True(play.Stage(1).isUnlockStage);
         Assert.Equal(1, play.Stage(1).eatCount);
-        Assert.Equal(123f, Play.Score);
+        Assert.Equal(123.5f, Play.Score);
         Assert.True(AbilityManager.instance.getController(1).hasAbility(Ability.Rider));
     }
 
@@ -251,11 +255,17 @@ public class JobTests
             play.Click("stage" + id + ".unlock");
         }
         play.Click("transcendence");
+        GameScene.Set(play.Spawn(1), "enemySpawnElapsedTime", 1.95f);
         play.Click("transcendence.confirm");
         Assert.All(Enumerable.Range(1, GameScene.STAGES), id => Assert.False(play.Stage(id).isUnlockStage));
         Assert.Equal(10f, Play.Score);
         Assert.Equal(0L, play.Sql("select last_unlocked_stage from USER"));
         Assert.Equal(0L, play.Sql("select count(*) from STAGE"));
+
+        play.View(1);
+        play.Click("stage1.unlock");
+        EngineHost.Step(Play.FRAME);
+        Assert.NotNull(play.Spawn(1).getPlayerController());
     }
 
     [Fact]
