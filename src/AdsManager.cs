@@ -282,7 +282,7 @@ public class AdsManager : MonoBehaviour {
 		if(rewardCooldownTime.ContainsKey(category)) {
 			// Negative once the cooldown has passed, and very large and negative while the value
 			// is MinValue.
-			return (float)(double)(rewardCooldownTime[category] - DateTime.Now).TotalSeconds;
+			return (float)(rewardCooldownTime[category] - DateTime.Now).TotalSeconds;
 		} else {
 			return 0;
 		}

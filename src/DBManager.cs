@@ -255,7 +255,7 @@ public class DBManager : MonoBehaviour {
             path = Application.dataPath + "/" + "nemo" +".db";
         }
 		
-		dbConn = (IDbConnection) new SqliteConnection("URI=file:" + path);
+		dbConn = new SqliteConnection("URI=file:" + path);
 
 		// An open failure is only logged. Every later command on dbConn will then throw, starting
 		// with createDatabase in Start.
@@ -308,7 +308,7 @@ public class DBManager : MonoBehaviour {
 		Debug.Log("Start >> save to DB");
 
 		setLastUnlockedStage(StageManager.instance.lastUnlockedStageId);
-		setGuideStep((int)guideController.currentGuideStep);
+		setGuideStep(guideController.currentGuideStep);
 		setAdsScoreRemainTime(AdsManager.instance.getRewardDuration(AdsCategory.SCORE));
 		setAdsSpeedRemainTime(AdsManager.instance.getRewardDuration(AdsCategory.SPEED));
 		setScore(ScoreManager.instance.getScore());
@@ -330,7 +330,7 @@ public class DBManager : MonoBehaviour {
 								stageController == null? 0 : stageController.getPlayerGermLevel(GermLevelType.ATTACK),
 								stageController == null? 0 : stageController.getPlayerGermLevel(GermLevelType.SCORE));
 			setEatCount(i, stageController == null? 0 : stageController.eatCount);
-			setGermEvolution(i, stageController == null? (int)GermEvolution.NONE : (int)stageController.getPlayerGermEvolution());
+			setGermEvolution(i, stageController == null? (int)GermEvolution.NONE : stageController.getPlayerGermEvolution());
 			setBossLevel(i, stageController == null? 0 : stageController.getBossLevel());
 			AbilityController abilityController = AbilityManager.instance.getController(i);
 			setAbilityList(i, abilityController == null? new ArrayList() : abilityController.getAbilityList());

@@ -39,7 +39,7 @@ public class SPSData {
         // After two windows the total is rescaled to one window at the last rate, e.g. 5/s over 60
         // s becomes 300, so old gains fade.
         if(elipsedTime > calculateTimeSec*2) {
-            cutlineTime = DateTime.Now.AddSeconds(0 - calculateTimeSec);
+            cutlineTime = DateTime.Now.AddSeconds(-calculateTimeSec);
             elipsedTime = (float)(DateTime.Now - cutlineTime).TotalSeconds;
             totalScore = scorePerSec * calculateTimeSec;
         }

@@ -588,7 +588,7 @@ public class SpawnController : MonoBehaviour
 
             Transform tr = go.transform;
             tr.position = position;
-            tr.rotation = UnityEngine.Quaternion.LookRotation(Vector3.forward, new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0f));
+            tr.rotation = Quaternion.LookRotation(Vector3.forward, new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0f));
             controller.addForce(
             new Vector2(Random.Range(-1f, 1f), Random.Range(-1f, 1f))
             * controller.germData.speed * Const.SPEED_CORRECTION
