@@ -26,7 +26,6 @@ public class AbilityIconUpdator : MonoBehaviour
     /// Call setIcon first, so the stage controller gets a non-null ability.
     /// </summary>
     public void showTooltip(){
-        StageController sc = StageManager.instance.getController(this.stageId);
-        sc.showTooltip(this.ability , this.rt);
+        StageManager.instance.getController(this.stageId).showTooltip(this.ability , this.rt);
     }
 }

@@ -83,8 +83,7 @@ public class StatusManager : MonoBehaviour {
 
     public Status getRandomStatus(int stageId)
     {
-        int status = Random.Range(0, statusList.Count);
-        Status ret = (Status)statusList[status];
+        Status ret = (Status)statusList[Random.Range(0, statusList.Count)];
         if(AbilityManager.instance.getController(stageId).hasAbility(Ability.Fortunate) && !isBuff(ret))
         {
             ret = (Status)statusList[Random.Range(0, statusList.Count)];

@@ -56,8 +56,7 @@ public class UpgradeManager : MonoBehaviour
 		// magnification 2 and ratio 1.5, level max costs 300 and max+1 costs 450.
 		if (currentLevel >= getMaxUpgrade()) {		
 			float maxLevelScore = upgradeScoreTableForLevel[getMaxUpgrade() - 1] * stageMagnification;
-			float ret = maxLevelScore *  Mathf.Pow(upgradeScoreRatioAfterMaxLevel, currentLevel - getMaxUpgrade() + 1);
-			return ret;
+			return maxLevelScore *  Mathf.Pow(upgradeScoreRatioAfterMaxLevel, currentLevel - getMaxUpgrade() + 1);
 		}
         return upgradeScoreTableForLevel[currentLevel] * stageMagnification;
     }

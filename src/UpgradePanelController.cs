@@ -97,8 +97,7 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
         currentStageController = stageController;
         currentPlayerControllerList = playerControllerList;
         PlayerController playerController = (PlayerController)playerControllerList[0];
-        string evolTfStage = UpgradeManager.instance.getEvolutionModifier(playerController.germData.evolution); ;
-        txtTitle.text = evolTfStage + " " + LanguageManager.instance.getText(stageController.stageName);
+        txtTitle.text = UpgradeManager.instance.getEvolutionModifier(playerController.germData.evolution) + " " + LanguageManager.instance.getText(stageController.stageName);
 
         txtSizeCurrent.text = string.Format("{0,1:N1}", playerController.germData.size);
         txtSpeedCurrent.text = string.Format("{0,1:N1}", playerController.germData.speed);
