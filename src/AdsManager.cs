@@ -244,7 +244,7 @@ public class AdsManager : MonoBehaviour {
 
 		// rewardScore only ever rises to the highest scaled rate seen, until resetRewardScore sets
 		// it back to 0.
-		float sps = ScoreManager.instance.getSps(0) * rewardScoreMagnification;
+		float sps = ScoreManager.instance.getSps(ScoreManager.ALL_STAGE) * rewardScoreMagnification;
 
 		if(sps > rewardScore) {
 			rewardScore = sps;

@@ -312,13 +312,13 @@ public class DBManager : MonoBehaviour {
 		setAdsScoreRemainTime(AdsManager.instance.getRewardDuration(AdsCategory.SCORE));
 		setAdsSpeedRemainTime(AdsManager.instance.getRewardDuration(AdsCategory.SPEED));
 		setScore(ScoreManager.instance.getScore());
-		setSps(ScoreManager.instance.getSps(0));
+		setSps(ScoreManager.instance.getSps(ScoreManager.ALL_STAGE));
 		setMag(ScoreManager.instance.getPersistentMagnification());
 		setLanguage((int)LanguageManager.instance.currentLanguage);
 		setSoundEnabled(SoundManager.instance.isSoundOn);
 
 		// Stage ids run from 1 to maxStage inclusive. Stage 0 is never written here. The user-wide
-		// sps is saved separately above, using getSps(0).
+		// sps is saved separately above, using ALL_STAGE.
 		for (int i=1; i<=StageManager.instance.maxStage; i++) {
 			// save stage info
 			setStageSps(i, ScoreManager.instance.getSps(i));

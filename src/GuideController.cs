@@ -54,9 +54,9 @@ public class GuideController : MonoBehaviour
         // closes itself as soon as the upgrade panel is opened.
         if(isActivePanel(currentGuideStep))
         {
-            if(currentGuideStep == 1 && goUpgradePanel.activeSelf)
+            if(currentGuideStep == IDX_UPGRADE_INFO && goUpgradePanel.activeSelf)
             {
-                hideGuidePanel(1);
+                hideGuidePanel(IDX_UPGRADE_INFO);
             }
             return;
         }

@@ -198,8 +198,8 @@ public class StageController : MonoBehaviour, ScoreObserever, LanguageObserever
         }
         int count = UpgradeManager.instance.getNeedEatCountForEvolution(controller.germData.evolution);
 
-        // -1 means no further evolution, so the slider is hidden.
-        if (count == -1)
+        // INVALID means no further evolution, so the slider is hidden.
+        if (count == UpgradeManager.INVALID)
         {
             sliderEat.gameObject.SetActive(false);
             return;
@@ -233,7 +233,7 @@ public class StageController : MonoBehaviour, ScoreObserever, LanguageObserever
             return;
         }
         float score = UpgradeManager.instance.getNeedScoreForEvolution(controller.germData.evolution, upgradeScroeMagnification);
-        if (score == -1)
+        if (score == UpgradeManager.INVALID)
         {
             goEvoImage.SetActive(false);
             return;
@@ -328,10 +328,10 @@ public class StageController : MonoBehaviour, ScoreObserever, LanguageObserever
         // idx 0 to 3 map to the size, speed, attack and score levels. Any other value gives 0.
         switch(idx)
         {
-            case 0: return controller.germData.sizeLevel;
-            case 1: return controller.germData.speedLevel;
-            case 2: return controller.germData.attackLevel;
-            case 3: return controller.germData.scoreLevel;
+            case GermLevelType.SIZE: return controller.germData.sizeLevel;
+            case GermLevelType.SPEED: return controller.germData.speedLevel;
+            case GermLevelType.ATTACK: return controller.germData.attackLevel;
+            case GermLevelType.SCORE: return controller.germData.scoreLevel;
             default: return 0;
         }
     }

@@ -52,19 +52,19 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
     /// </summary>
     public void onScoreChanged(float currentScore) {
         if (!this.gameObject.activeSelf) return;
-        // -1 marks a stat with no further upgrade; such a button stays disabled whatever the
+        // INVALID marks a stat with no further upgrade; such a button stays disabled whatever the
         // score.
-        btnSizeUpgrade.interactable = sizeUpgradeScore != -1 && currentScore >= sizeUpgradeScore;
-        btnSpeedUpgrade.interactable = speedUpgradeScore != -1 && currentScore >= speedUpgradeScore;
-        btnAttackUpgrade.interactable = attackUpgradeScore != -1 && currentScore >= attackUpgradeScore;
-        btnScoreUpgrade.interactable = scoreUpgradeScore != -1 && currentScore >= scoreUpgradeScore;
+        btnSizeUpgrade.interactable = sizeUpgradeScore != UpgradeManager.INVALID && currentScore >= sizeUpgradeScore;
+        btnSpeedUpgrade.interactable = speedUpgradeScore != UpgradeManager.INVALID && currentScore >= speedUpgradeScore;
+        btnAttackUpgrade.interactable = attackUpgradeScore != UpgradeManager.INVALID && currentScore >= attackUpgradeScore;
+        btnScoreUpgrade.interactable = scoreUpgradeScore != UpgradeManager.INVALID && currentScore >= scoreUpgradeScore;
 
         int eatCount = currentStageController.eatCount;
         // The eat count is read on every score change, so evolution also unlocks when feeding
         // alone reaches the requirement.
-        btnEvolutione.interactable = evolutionScore != -1 && currentScore >= evolutionScore && eatCount >= needEatCount;
+        btnEvolutione.interactable = evolutionScore != UpgradeManager.INVALID && currentScore >= evolutionScore && eatCount >= needEatCount;
        
-        if (needEatCount != -1) {
+        if (needEatCount != UpgradeManager.INVALID) {
             sliderEat.maxValue = needEatCount;
             sliderEat.value = eatCount >= needEatCount ? needEatCount : eatCount;
             txtEatCountText.text = string.Format("{0,1:N0}/{1,1:N0}", eatCount, needEatCount);
@@ -78,7 +78,7 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
         currentStageController = null;
         currentPlayerControllerList = null;
 
-        // Cleared to 0 here, not -1, so stale costs from the last opened stage are not kept once
+        // Cleared to 0 here, not INVALID, so stale costs from the last opened stage are not kept once
         // the panel closes.
         sizeUpgradeScore = 0;
         speedUpgradeScore = 0;
@@ -138,20 +138,20 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
         int eatCount = stageController.eatCount;
         float currentScore = ScoreManager.instance.getScore();
 
-        btnSizeUpgrade.interactable = sizeUpgradeScore != -1 && currentScore >= sizeUpgradeScore;
-        btnSpeedUpgrade.interactable = speedUpgradeScore != -1 && currentScore >= speedUpgradeScore;
-        btnAttackUpgrade.interactable = attackUpgradeScore != -1 && currentScore >= attackUpgradeScore;
-        btnScoreUpgrade.interactable = scoreUpgradeScore != -1 && currentScore >= scoreUpgradeScore;
+        btnSizeUpgrade.interactable = sizeUpgradeScore != UpgradeManager.INVALID && currentScore >= sizeUpgradeScore;
+        btnSpeedUpgrade.interactable = speedUpgradeScore != UpgradeManager.INVALID && currentScore >= speedUpgradeScore;
+        btnAttackUpgrade.interactable = attackUpgradeScore != UpgradeManager.INVALID && currentScore >= attackUpgradeScore;
+        btnScoreUpgrade.interactable = scoreUpgradeScore != UpgradeManager.INVALID && currentScore >= scoreUpgradeScore;
 
-        txtSizeScore.text = sizeUpgradeScore != -1 ? string.Format("{0,1:N0}", sizeUpgradeScore) : "-";
-        txtSpeedScore.text = speedUpgradeScore != -1 ? string.Format("{0,1:N0}", speedUpgradeScore) : "-";
-        txtAttackScore.text = attackUpgradeScore != -1 ? string.Format("{0,1:N0}", attackUpgradeScore) : "-";
-        txtScoreScore.text = scoreUpgradeScore != -1 ? string.Format("{0,1:N0}", scoreUpgradeScore) : "-";
+        txtSizeScore.text = sizeUpgradeScore != UpgradeManager.INVALID ? string.Format("{0,1:N0}", sizeUpgradeScore) : "-";
+        txtSpeedScore.text = speedUpgradeScore != UpgradeManager.INVALID ? string.Format("{0,1:N0}", speedUpgradeScore) : "-";
+        txtAttackScore.text = attackUpgradeScore != UpgradeManager.INVALID ? string.Format("{0,1:N0}", attackUpgradeScore) : "-";
+        txtScoreScore.text = scoreUpgradeScore != UpgradeManager.INVALID ? string.Format("{0,1:N0}", scoreUpgradeScore) : "-";
 
-        txtEvolutionScore.text = evolutionScore != -1 ? string.Format("{0,1:N0}", evolutionScore) : "-";
-        txtEvolutionText.text = evolutionScore != -1 ? LanguageManager.instance.getText("ID_EVOLUTION") : LanguageManager.instance.getText("ID_MAXIMUM");
+        txtEvolutionScore.text = evolutionScore != UpgradeManager.INVALID ? string.Format("{0,1:N0}", evolutionScore) : "-";
+        txtEvolutionText.text = evolutionScore != UpgradeManager.INVALID ? LanguageManager.instance.getText("ID_EVOLUTION") : LanguageManager.instance.getText("ID_MAXIMUM");
 
-        if (needEatCount != -1) {
+        if (needEatCount != UpgradeManager.INVALID) {
             if (AbilityManager.instance.getController(stageController.stageId).hasAbility(Ability.Dominant)) {
                 // Dominant drops 30% of the requirement, rounded toward zero, e.g. 15 becomes 15 -
                 // 4 = 11. The button state below checks the reduced count.
@@ -166,7 +166,7 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
             sliderEat.gameObject.SetActive(false);
             goEatInfo.SetActive(false);
         }
-        btnEvolutione.interactable = evolutionScore != -1 && currentScore >= evolutionScore && eatCount >= needEatCount;
+        btnEvolutione.interactable = evolutionScore != UpgradeManager.INVALID && currentScore >= evolutionScore && eatCount >= needEatCount;
             
         gameObject.SetActive(true);
     }
@@ -175,23 +175,23 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
 
         float needScore = 0;
         switch (idx) {
-            case 0:
+            case UpgradeManager.IDX_SIZE:
                 needScore = sizeUpgradeScore;
                 break;
-            case 1:
+            case UpgradeManager.IDX_SPEED:
                 needScore = speedUpgradeScore;
                 break;
-            case 2:
+            case UpgradeManager.IDX_ATTACK:
                 needScore = attackUpgradeScore;
                 break;
-            case 3:
+            case UpgradeManager.IDX_SCORE:
                 needScore = scoreUpgradeScore;
                 break;
         }
 
         // Costs are taken from the values cached when the panel was last shown, so the panel must
         // be opened before any upgrade.
-        if (ScoreManager.instance.getScore() < needScore || needScore == -1) return;
+        if (ScoreManager.instance.getScore() < needScore || needScore == UpgradeManager.INVALID) return;
 
         ScoreManager.instance.spendScore(needScore);
         foreach(PlayerController controller in currentPlayerControllerList) {
@@ -202,7 +202,7 @@ public class UpgradePanelController : MonoBehaviour, ScoreObserever {
     }
 
     public void evolution() {
-        // Only the score is checked here; the eat requirement and the -1 case are left to the
+        // Only the score is checked here; the eat requirement and the INVALID case are left to the
         // button's interactable state.
         if (ScoreManager.instance.getScore() < evolutionScore) return;
 
