@@ -112,7 +112,7 @@ public class AbilityManager : MonoBehaviour {
 	/// Index is the evolution level; slot 0 is null and never used, so valid levels are 1 to 3 and
 	/// Length is 4.
 	/// </summary>
-	private ArrayList[] evoAvbilityList = {null, new ArrayList(), new ArrayList(), new ArrayList()};
+	private ArrayList[] evoAbilityList = {null, new ArrayList(), new ArrayList(), new ArrayList()};
 	private Dictionary<int, AbilityController> controllerMap = new Dictionary<int, AbilityController>();
 	/// <summary>
 	/// Maps stage id (1 to 10) to that stage's unique ability.
@@ -132,40 +132,40 @@ public class AbilityManager : MonoBehaviour {
 		mInstance = this;
 
 		//level1
-		evoAvbilityList[1].Add(Ability.Rider);
-		evoAvbilityList[1].Add(Ability.Gembler);
-		evoAvbilityList[1].Add(Ability.Berserker);
-		evoAvbilityList[1].Add(Ability.Bodybuilder);
-		evoAvbilityList[1].Add(Ability.Collector);
-		evoAvbilityList[1].Add(Ability.Lockon);
-		evoAvbilityList[1].Add(Ability.Frozen);
-		evoAvbilityList[1].Add(Ability.Buffer);
-		evoAvbilityList[1].Add(Ability.Resistance);
-		evoAvbilityList[1].Add(Ability.Hunter);
-		evoAvbilityList[1].Add(Ability.CopperSpoon);
-		evoAvbilityList[1].Add(Ability.Lasso);
-		evoAvbilityList[1].Add(Ability.Dominant);
+		evoAbilityList[1].Add(Ability.Rider);
+		evoAbilityList[1].Add(Ability.Gembler);
+		evoAbilityList[1].Add(Ability.Berserker);
+		evoAbilityList[1].Add(Ability.Bodybuilder);
+		evoAbilityList[1].Add(Ability.Collector);
+		evoAbilityList[1].Add(Ability.Lockon);
+		evoAbilityList[1].Add(Ability.Frozen);
+		evoAbilityList[1].Add(Ability.Buffer);
+		evoAbilityList[1].Add(Ability.Resistance);
+		evoAbilityList[1].Add(Ability.Hunter);
+		evoAbilityList[1].Add(Ability.CopperSpoon);
+		evoAbilityList[1].Add(Ability.Lasso);
+		evoAbilityList[1].Add(Ability.Dominant);
 		//level2
-		evoAvbilityList[2].Add(Ability.Magnetism);
-		evoAvbilityList[2].Add(Ability.Bomberman);
-		evoAvbilityList[2].Add(Ability.Ghost);
-		evoAvbilityList[2].Add(Ability.SilverSpoon);
-		evoAvbilityList[2].Add(Ability.Agro);
-		evoAvbilityList[2].Add(Ability.Fortunate);
-		evoAvbilityList[2].Add(Ability.Nemesis);
-		evoAvbilityList[2].Add(Ability.Advertiser);
-		evoAvbilityList[2].Add(Ability.Swoop);
-		evoAvbilityList[2].Add(Ability.Radar);
-		evoAvbilityList[2].Add(Ability.GroupHunting);
-		evoAvbilityList[2].Add(Ability.Negotiator);
+		evoAbilityList[2].Add(Ability.Magnetism);
+		evoAbilityList[2].Add(Ability.Bomberman);
+		evoAbilityList[2].Add(Ability.Ghost);
+		evoAbilityList[2].Add(Ability.SilverSpoon);
+		evoAbilityList[2].Add(Ability.Agro);
+		evoAbilityList[2].Add(Ability.Fortunate);
+		evoAbilityList[2].Add(Ability.Nemesis);
+		evoAbilityList[2].Add(Ability.Advertiser);
+		evoAbilityList[2].Add(Ability.Swoop);
+		evoAbilityList[2].Add(Ability.Radar);
+		evoAbilityList[2].Add(Ability.GroupHunting);
+		evoAbilityList[2].Add(Ability.Negotiator);
 		//level3
-		evoAvbilityList[3].Add(Ability.Doppelganger);
-		evoAvbilityList[3].Add(Ability.TopPredator);
-		evoAvbilityList[3].Add(Ability.MagicChance);
-		evoAvbilityList[3].Add(Ability.GoldSpoon);
-		evoAvbilityList[3].Add(Ability.Alchemist);
-		evoAvbilityList[3].Add(Ability.Combo);
-		evoAvbilityList[3].Add(Ability.Sale);
+		evoAbilityList[3].Add(Ability.Doppelganger);
+		evoAbilityList[3].Add(Ability.TopPredator);
+		evoAbilityList[3].Add(Ability.MagicChance);
+		evoAbilityList[3].Add(Ability.GoldSpoon);
+		evoAbilityList[3].Add(Ability.Alchemist);
+		evoAbilityList[3].Add(Ability.Combo);
+		evoAbilityList[3].Add(Ability.Sale);
 
 		// Each stage id must appear once here; getSubInformation and getUniqueAbility search this
 		// map by stage id and by value.
@@ -328,7 +328,7 @@ public class AbilityManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Evolution 1 to 3 draws a random ability not already held by the stage; evolution 4 (equal to
-	/// evoAvbilityList.Length) grants the stage's unique ability instead.
+	/// evoAbilityList.Length) grants the stage's unique ability instead.
 	/// </summary>
 	public void addRandomAbility(int stageId, int evolution) {
 		ArrayList abilityList;
@@ -343,7 +343,7 @@ public class AbilityManager : MonoBehaviour {
 
 		Ability ability;
 		// With the array length 4, evolution 4 is the step after the third random level.
-		if(evolution == evoAvbilityList.Length) {
+		if(evolution == evoAbilityList.Length) {
 			ability = getUniqueAbility(stageId);
 		} else {
 			ability = getRandomAbility(evolution, abilityList);
@@ -374,13 +374,13 @@ public class AbilityManager : MonoBehaviour {
 	/// empty if the ability is in no pool and no stage.
 	/// </summary>
 	private string getSubInformation(Ability a) {
-		if(evoAvbilityList[1].Contains(a)) {
+		if(evoAbilityList[1].Contains(a)) {
 			return " (" + LanguageManager.instance.getText("ID_SUPER_GERM_AB") + ")";
 		}
-		if(evoAvbilityList[2].Contains(a)) {
+		if(evoAbilityList[2].Contains(a)) {
 			return " (" + LanguageManager.instance.getText("ID_IMMUNE_GERM_AB") + ")";
 		}
-		if(evoAvbilityList[3].Contains(a)) {
+		if(evoAbilityList[3].Contains(a)) {
 			return " (" + LanguageManager.instance.getText("ID_MUTATION_GERM_AB") + ")";
 		}
 
@@ -413,8 +413,8 @@ public class AbilityManager : MonoBehaviour {
 	/// Returns 1 to 3 for pooled abilities and 0 for unique or unlisted ones.
 	/// </summary>
 	public int getAbilityLevel(Ability a) {
-		for(int i=1;i<evoAvbilityList.Length;i++) {
-			if(evoAvbilityList[i].Contains(a)) {
+		for(int i=1;i<evoAbilityList.Length;i++) {
+			if(evoAbilityList[i].Contains(a)) {
 				return i;
 			}
 		}
@@ -441,7 +441,7 @@ public class AbilityManager : MonoBehaviour {
 	/// Works on a clone so removing held abilities never alters the shared pool.
 	/// </summary>
 	private Ability getRandomAbility(int evolution, ArrayList existAbilityList) {
-		ArrayList candidates = (ArrayList) evoAvbilityList[evolution].Clone();
+		ArrayList candidates = (ArrayList) evoAbilityList[evolution].Clone();
 
 		foreach(Ability ab in existAbilityList) {
 			candidates.Remove(ab);

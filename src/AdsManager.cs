@@ -77,10 +77,10 @@ public class AdsManager : MonoBehaviour {
 		rewardCooldownTime.Add(AdsCategory.SCORE_PLUS, DateTime.MinValue);
 
 		Initialize();
-		StartCoroutine(loadAdsRemindTime());
+		StartCoroutine(loadAdsRemainTime());
 	}
 
-	private IEnumerator loadAdsRemindTime() {
+	private IEnumerator loadAdsRemainTime() {
 		while(!DBManager.instance.isReady()) {
 			yield return new WaitForSeconds(0.1f);
 		}

@@ -44,12 +44,12 @@ public class BossController : EnemyController
             int level = spawnController.getBossLevel();
             spawnController.spawnEnemyBySplit(transform.position, splitCount + level, splitSize + 0.1f * level, false);
             playDiedAnimation();
-            destoryEnemyObject();
+            destroyEnemyObject();
         }
         return attack;
     }
 
-    public override void destoryEnemyObject()
+    public override void destroyEnemyObject()
     {
         spawnController.removeBoss(this);
         Destroy(gameObject);

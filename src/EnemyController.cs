@@ -102,7 +102,7 @@ public class EnemyController : MonoBehaviour
         Destroy(effect, 1f);
     }
 
-    public virtual void destoryEnemyObject()
+    public virtual void destroyEnemyObject()
     {
         spawnController.removeEnemy(this);
         Destroy(gameObject);
@@ -112,7 +112,7 @@ public class EnemyController : MonoBehaviour
     {
         if (collision.tag == "Stage" && collision.GetComponent<WallController>().stageId == stageId)
         {
-            destoryEnemyObject();
+            destroyEnemyObject();
         }
     }
 }

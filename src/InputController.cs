@@ -32,7 +32,7 @@ public class InputController : MonoBehaviour
                 if (isStageTouched(hit) && !isUITouched(i))
                 {
                     // Passes null when no boss collider is under the point.
-                    spawnController.attackBossByTouch(getTochedBoss(hit));
+                    spawnController.attackBossByTouch(getTouchedBoss(hit));
                     var tPos = Camera.main.ScreenToWorldPoint(getTouchPos(i));
                     // Puts the point on the 2D plane, because ScreenToWorldPoint keeps the
                     // camera's z.
@@ -85,7 +85,7 @@ public class InputController : MonoBehaviour
         }
     }
 
-    private BossController getTochedBoss(RaycastHit2D[] hit)
+    private BossController getTouchedBoss(RaycastHit2D[] hit)
     {
         if(hit == null)
         {

@@ -39,7 +39,7 @@ public class MushroomController : MonoBehaviour
             if (stageId == enemyController.stageId)
             {
                 collision.GetComponent<EnemyController>().playDiedAnimation();
-                collision.GetComponent<EnemyController>().destoryEnemyObject();
+                collision.GetComponent<EnemyController>().destroyEnemyObject();
                 transform.localScale = new Vector3(transform.localScale.x + 0.1f, transform.localScale.y + 0.1f, 1f);
                 // The minimum never passes the maximum. When they are equal, only the maximum
                 // grows. Otherwise each bound grows with even odds.

@@ -31,9 +31,9 @@ public class OvulationController : MonoBehaviour
     private int itemCount;
     [SerializeField]
     private Animator animator;
-    private float obvulationShowingCooldown;
+    private float ovulationShowingCooldown;
     private bool isShowing;
-    private int shildCount;
+    private int shieldCount;
     
     void Update ()
     {
@@ -41,14 +41,14 @@ public class OvulationController : MonoBehaviour
         {
             // The timer only runs while nothing is showing, so the next appearance comes 60
             // seconds after the previous one ends.
-            obvulationShowingCooldown += Time.deltaTime;
-            if(obvulationShowingCooldown >= 60f)
+            ovulationShowingCooldown += Time.deltaTime;
+            if(ovulationShowingCooldown >= 60f)
             {
-                obvulationShowingCooldown = 0f;
+                ovulationShowingCooldown = 0f;
                 isShowing = true;
                 // The integer upper bound is exclusive, so the shields take between min and max-1
                 // hits.
-                shildCount = Random.Range(shieldMinCount, shieldMaxCount);
+                shieldCount = Random.Range(shieldMinCount, shieldMaxCount);
                 goBodyCluster.SetActive(true);
                 // When the cluster appears, every player and enemy within radius 100 is pushed
                 // away from this object.
@@ -92,28 +92,28 @@ public class OvulationController : MonoBehaviour
     {
         // Every collision, whatever its tag, knocks the other body back and costs one shield hit.
         collision.rigidbody.AddForce((collision.transform.position - transform.position).normalized * Const.OVULATION_REGIST_FORCE);
-        shildCount--;
-        shildCheck();
+        shieldCount--;
+        shieldCheck();
     }
 
-    private void shildCheck()
+    private void shieldCheck()
     {
         // The shields switch off at zero and return after shieldRestoreTime with a new random
         // count.
-        if(shildCount <= 0)
+        if(shieldCount <= 0)
         {
             foreach(Collider2D col in colShields)
             {
                 col.enabled = false;
             }
-            StartCoroutine(restoreShild());
+            StartCoroutine(restoreShield());
         }
     }
 
-    private IEnumerator restoreShild()
+    private IEnumerator restoreShield()
     {
         yield return new WaitForSeconds(shieldRestoreTime);
-        shildCount = Random.Range(shieldMinCount, shieldMaxCount);
+        shieldCount = Random.Range(shieldMinCount, shieldMaxCount);
         foreach (Collider2D col in colShields)
         {
             col.enabled = true;
@@ -125,8 +125,8 @@ public class OvulationController : MonoBehaviour
         if (collision.tag == "Enemy")
         {
             collision.attachedRigidbody.AddForce((collision.transform.position - transform.position).normalized * Const.OVULATION_REGIST_FORCE);
-            shildCount--;
-            shildCheck();
+            shieldCount--;
+            shieldCheck();
 
             var dist = (Vector2)(collision.transform.position - goNucleus.transform.position);
             // A squared distance of 40 means an enemy within about 6.3 units of the nucleus

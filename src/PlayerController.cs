@@ -128,7 +128,7 @@ public class PlayerController : MonoBehaviour, StatusObserver
         rbGerm.AddForce(force);
     }
 
-    public void destoryPlayerObject()
+    public void destroyPlayerObject()
     {
         Destroy(gameObject);
     }
@@ -205,7 +205,7 @@ public class PlayerController : MonoBehaviour, StatusObserver
             }
 
             enemy.playDiedAnimation();
-            enemy.destoryEnemyObject();
+            enemy.destroyEnemyObject();
             addScore(stageController, enemy.score, enemy.transform.position);
             stageController.playSound(0);
             stageController.addEatCount();

@@ -34,17 +34,17 @@ public class SPSData {
     }
 
     public void updateSps() {
-        float elipsedTime = (float)(DateTime.Now - cutlineTime).TotalSeconds;
+        float elapsedTime = (float)(DateTime.Now - cutlineTime).TotalSeconds;
 
         // After two windows the total is rescaled to one window at the last rate, e.g. 5/s over 60
         // s becomes 300, so old gains fade.
-        if(elipsedTime > calculateTimeSec*2) {
+        if(elapsedTime > calculateTimeSec*2) {
             cutlineTime = DateTime.Now.AddSeconds(-calculateTimeSec);
-            elipsedTime = (float)(DateTime.Now - cutlineTime).TotalSeconds;
+            elapsedTime = (float)(DateTime.Now - cutlineTime).TotalSeconds;
             totalScore = scorePerSec * calculateTimeSec;
         }
 
-        scorePerSec = totalScore / elipsedTime;
+        scorePerSec = totalScore / elapsedTime;
     }
 
     public float getSps() {

@@ -55,7 +55,7 @@ public class SpawnController : MonoBehaviour
     bool isVisible;
     bool isTimestop;
     float timestopElapsedTime;
-    float arousalPostionSpawnElapsedTime;
+    float arousalPotionSpawnElapsedTime;
     float sporeSpawnElapsedTime;
 
     private void Awake()
@@ -111,15 +111,15 @@ public class SpawnController : MonoBehaviour
     {
         if (AbilityManager.instance.getController(stageId).hasAbility(Ability.ArousalPotion))
         {
-            arousalPostionSpawnElapsedTime += Time.deltaTime;
+            arousalPotionSpawnElapsedTime += Time.deltaTime;
 
             // Counts only frames outside a boss phase while the ability is owned, so a potion
             // appears about every 60 s of such time.
-            if (arousalPostionSpawnElapsedTime > 60f)
+            if (arousalPotionSpawnElapsedTime > 60f)
             {
-                arousalPostionSpawnElapsedTime = 0f;
+                arousalPotionSpawnElapsedTime = 0f;
 
-                spawnArousalPostion();
+                spawnArousalPotion();
             }
         }
 
@@ -241,20 +241,20 @@ public class SpawnController : MonoBehaviour
         item.addForce(new Vector2(Random.Range(-5f, 5f), Random.Range(-5f, 5f)) * Const.FORCE_CORRECTION);
     }
 
-    public void spawnItems(Vector3 pos, int count, float baseScore, GameObject[] pfDropedItem, bool isGolden)
+    public void spawnItems(Vector3 pos, int count, float baseScore, GameObject[] pfDroppedItem, bool isGolden)
     {
-        StartCoroutine(spawnItemSequentially(pos, count, baseScore, pfDropedItem, isGolden));
+        StartCoroutine(spawnItemSequentially(pos, count, baseScore, pfDroppedItem, isGolden));
     }
 
     /// <summary>
     /// Spreads the drops over about 2 s. With count 4 there is one drop every 0.5 s. With count 0
     /// nothing spawns.
     /// </summary>
-    IEnumerator spawnItemSequentially(Vector3 pos, int count, float baseScore, GameObject[] pfDropedItem, bool isGolden)
+    IEnumerator spawnItemSequentially(Vector3 pos, int count, float baseScore, GameObject[] pfDroppedItem, bool isGolden)
     {
         for (int i = 0; i < count; i++)
         {
-            spawnItem(pos, baseScore, pfDropedItem[Random.Range(0, pfDropedItem.Length)], isGolden);
+            spawnItem(pos, baseScore, pfDroppedItem[Random.Range(0, pfDroppedItem.Length)], isGolden);
             yield return new WaitForSeconds(2f / count);
         }
     }
@@ -393,7 +393,7 @@ public class SpawnController : MonoBehaviour
         enemyList.Add(controller);
     }
 
-    void spawnArousalPostion()
+    void spawnArousalPotion()
     {
         GameObject go = Instantiate(AbilityManager.instance.pfArousalPotion, transform);
         ItemController item = go.GetComponent<ItemController>();
@@ -493,7 +493,7 @@ public class SpawnController : MonoBehaviour
         {
             EnemyController enemy = (EnemyController)enemyList[i];
             enemy.playDiedAnimation();
-            enemy.destoryEnemyObject();
+            enemy.destroyEnemyObject();
         }
 
         enemyList.Clear();
@@ -503,7 +503,7 @@ public class SpawnController : MonoBehaviour
     {
         for (int i = playerList.Count-1; i >= 0; i--)
         {
-            ((PlayerController)playerList[i]).destoryPlayerObject();
+            ((PlayerController)playerList[i]).destroyPlayerObject();
         }
 
         playerList.Clear();
@@ -515,7 +515,7 @@ public class SpawnController : MonoBehaviour
         {
             BossController enemy = (BossController)bossList[i];
             enemy.playDiedAnimation();
-            enemy.destoryEnemyObject();
+            enemy.destroyEnemyObject();
         }
 
         bossList.Clear();
@@ -558,14 +558,14 @@ public class SpawnController : MonoBehaviour
 
     public void spawnEnemyBySplit(Vector3 position, float count, float size, bool isGolden)
     {
-        StartCoroutine(sapwnEnemyBySplitCoroutine(position, count, size, isGolden));
+        StartCoroutine(spawnEnemyBySplitCoroutine(position, count, size, isGolden));
     }
 
     /// <summary>
     /// Spreads the splits over about 1 s. With count 4 there is one every 0.25 s. The count is a
     /// float, so 2.5 spawns three.
     /// </summary>
-    IEnumerator sapwnEnemyBySplitCoroutine(Vector3 position, float count, float size, bool isGolden)
+    IEnumerator spawnEnemyBySplitCoroutine(Vector3 position, float count, float size, bool isGolden)
     {
         for (int i = 0; i < count; i++)
         {
