@@ -741,8 +741,8 @@ public class DBManager : MonoBehaviour {
 
 		string[] abilityArr = abilityStr.Split(';');
 		ArrayList list = new ArrayList();
-		foreach (string abilityStr2 in abilityArr) {
-			Ability ability = AbilityManager.instance.getAbilityByString(abilityStr2);
+		foreach (string abilityName in abilityArr) {
+			Ability ability = AbilityManager.instance.getAbilityByString(abilityName);
 			if (ability == Ability.None)
 				continue;
 			list.Add(ability);

@@ -43,14 +43,14 @@ public class ItemController : MonoBehaviour
 
     public void playGetAnimation()
     {
-        GameObject ga = Instantiate(pfGetEffect, transform.position, Quaternion.identity, spawnController.transform);
-        ga.transform.localScale = transform.localScale;
+        GameObject effect = Instantiate(pfGetEffect, transform.position, Quaternion.identity, spawnController.transform);
+        effect.transform.localScale = transform.localScale;
         if(isGoldItem)
         {
-            var main = ga.GetComponent<ParticleSystem>().main;
+            var main = effect.GetComponent<ParticleSystem>().main;
             main.startColor = appliedColor;
         }
-        Destroy(ga, 1f);
+        Destroy(effect, 1f);
     }
 
     public void addForce(Vector2 force)

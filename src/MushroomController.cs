@@ -133,14 +133,14 @@ public class MushroomController : MonoBehaviour
     private void playGetAnimation()
     {
 
-        GameObject ga = Instantiate(pfGetEffect, transform.position, Quaternion.identity, tfStage);
-        ga.transform.localScale = transform.localScale;
+        GameObject effect = Instantiate(pfGetEffect, transform.position, Quaternion.identity, tfStage);
+        effect.transform.localScale = transform.localScale;
         if (isGolden)
         {
-            var main = ga.GetComponent<ParticleSystem>().main;
+            var main = effect.GetComponent<ParticleSystem>().main;
             main.startColor = AbilityManager.instance.colorGolden;
         }
-        Destroy(ga, 1f);
+        Destroy(effect, 1f);
     }
 
     public void setGoldenMushroom()

@@ -35,9 +35,9 @@ public class StageSizeController : MonoBehaviour
     {
         // For example, orthographicSize 5 and aspect 0.5625 give a width of 5.625. With a renderer
         // width of 3, the x scale is 1.875.
-        float w = Camera.main.orthographicSize * 2f * Camera.main.aspect;
-        float h = renStage.bounds.size.x;
+        float cameraWidth = Camera.main.orthographicSize * 2f * Camera.main.aspect;
+        float stageWidth = renStage.bounds.size.x;
 
-        transform.localScale = new Vector3(w / h, 1f, 1f);
+        transform.localScale = new Vector3(cameraWidth / stageWidth, 1f, 1f);
     }
 }

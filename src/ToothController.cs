@@ -38,11 +38,11 @@ public class ToothController : MonoBehaviour
         if(collision.tag == "Player" || collision.tag == "Enemy" || collision.tag == "Boss")
         {
             rotten();
-            Rigidbody2D rr = collision.gameObject.GetComponent<Rigidbody2D>();
-            if (rr != null)
+            Rigidbody2D rb = collision.gameObject.GetComponent<Rigidbody2D>();
+            if (rb != null)
             {
                 // Pushes the germ away from the tooth's center, scaled by the mouse's toothBounce.
-                rr.AddForce((collision.transform.position - transform.position).normalized * mouseController.toothBounce * Const.WALL_BOUNCE_FORCE);
+                rb.AddForce((collision.transform.position - transform.position).normalized * mouseController.toothBounce * Const.WALL_BOUNCE_FORCE);
             }
         }
     }
@@ -57,10 +57,10 @@ public class ToothController : MonoBehaviour
         if (collision.collider.tag == "Player" || collision.collider.tag == "Enemy" || collision.collider.tag == "Boss")
         {
             rotten();
-            Rigidbody2D rr = collision.gameObject.GetComponent<Rigidbody2D>();
-            if (rr != null)
+            Rigidbody2D rb = collision.gameObject.GetComponent<Rigidbody2D>();
+            if (rb != null)
             {
-                rr.AddForce((collision.transform.position - transform.position).normalized * mouseController.toothBounce * Const.WALL_BOUNCE_FORCE);
+                rb.AddForce((collision.transform.position - transform.position).normalized * mouseController.toothBounce * Const.WALL_BOUNCE_FORCE);
             }
         }
     }
