@@ -130,13 +130,13 @@ public class ScoreManager : MonoBehaviour {
         if (AdsManager.instance.getRewardDuration(AdsCategory.SCORE) > 0f) {
             magnification *= 2;
         }
-        if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Angel || StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Arousal) { // Angel, Arousal
+        if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Angel || StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Arousal) {
             magnification *= UnityEngine.Random.Range(2f, 3f);
         }
-        else if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.WinterMushroom) { // WinterMushroom
+        else if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.WinterMushroom) {
             magnification *= 2;
         }
-        else if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Devil) { // Devil
+        else if (StatusManager.instance.getController(stageId).getCurrentStatus() == Status.Devil) {
             magnification *= UnityEngine.Random.Range(0.1f, 0.5f);
         }
         magnification += persistentMagnification;

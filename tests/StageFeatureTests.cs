@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 19: the features that abilities bring to a stage, each reached through play.</summary>
+/// <summary>The features that abilities bring to a stage, each reached through play.</summary>
 public class StageFeatureTests
 {
     static PlayerController Player(Play play, int id)
