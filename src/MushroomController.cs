@@ -38,8 +38,8 @@ public class MushroomController : MonoBehaviour
             // axes.
             if (stageId == enemyController.stageId)
             {
-                collision.GetComponent<EnemyController>().playDiedAnimation();
-                collision.GetComponent<EnemyController>().destroyEnemyObject();
+                enemyController.playDiedAnimation();
+                enemyController.destroyEnemyObject();
                 transform.localScale = new Vector3(transform.localScale.x + 0.1f, transform.localScale.y + 0.1f, 1f);
                 // The minimum never passes the maximum. When they are equal, only the maximum
                 // grows. Otherwise each bound grows with even odds.
